@@ -516,8 +516,9 @@ namespace Findbuch_Merge
                 if (vSearch.METSNode == null) {
                     if (nodeSignatur != string.Empty && attrSigType != null) {
                         // A typed target unitid matches only if its type equals the selected type
-                        // ignoring case; an untyped one matches by text alone.
-                        if (dictSig.ContainsKey(nodeSignatur) && attrSigType.Value.ToString().ToUpper() == cbUnitType.SelectedItem.ToString().ToUpper()) {
+                        // ignoring case (none is selected for a SAFT source); an untyped one
+                        // matches by text alone.
+                        if (dictSig.ContainsKey(nodeSignatur) && attrSigType.Value.ToString().ToUpper() == Convert.ToString(cbUnitType.SelectedItem).ToUpper()) {
                             vSearch = dictSig[nodeSignatur];
                         }
                     }
