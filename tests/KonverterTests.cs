@@ -26,6 +26,9 @@ namespace Tests
             Assert.True(XNode.DeepEquals(XElement.Parse("<ead><eadheader><titlestmt><titleproper>Bestand</titleproper></titlestmt></eadheader>"
                 + "<archdesc><did><unittitle>Bestand</unittitle></did><dsc><c/><c01 level=\"collection\"><did><unittitle>Bestand</unittitle></did>"
                 + "<c02 level=\"file\"><did><unitid>A 1</unitid></did></c02></c01></dsc></archdesc></ead>"), corrected.Root), corrected.ToString());
+            XDocument prefixed = Convert(@"<e:ead xmlns:e=""urn:isbn:1-931666-22-9""><e:eadheader><e:titlestmt/></e:eadheader>"
+                + "<e:archdesc><e:did><e:unittitle>Bestand</e:unittitle></e:did><e:dsc><e:c><e:did><e:unitid>A 1</e:unitid></e:did></e:c></e:dsc></e:archdesc></e:ead>");
+            Assert.True(XNode.DeepEquals(corrected.Root, prefixed.Root), prefixed.ToString());
 
             const string levels = "<archdesc level=\"collection\"><did><unittitle>Bestand</unittitle></did><dsc><c level=\"File\"><did><unitid>A 1</unitid></did></c></dsc></archdesc>";
             Assert.True(XNode.DeepEquals(XElement.Parse("<ead><eadheader><titlestmt><titleproper>Bestand</titleproper></titlestmt></eadheader>" + levels + "</ead>"),

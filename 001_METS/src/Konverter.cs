@@ -102,6 +102,13 @@ namespace METS
             string xml = doc.OuterXml;
             // Remove all xmlns: attribute from the xml
             string result = Regex.Replace(xml, "xmlns[:xsd]*=\".*?\"", "");
+            // A namespace declared with a prefix on the root element goes too, with that prefix
+            // on the element names.
+            string prefix = doc.DocumentElement.Prefix;
+            if (prefix != string.Empty)
+            {
+                result = Regex.Replace(Regex.Replace(result, "xmlns:" + prefix + "=\".*?\"", ""), "(</?)" + prefix + ":", "$1");
+            }
 
             XmlDocument resultDoc = new XmlDocument();
             resultDoc.LoadXml(result);
