@@ -300,15 +300,17 @@ namespace METS
             string strReturnValue = "";
 
             
-            // Turns "A_B" into "A - B"; without an underscore both groups are empty and the result
-            // is " - ".
+            // Turns "A_B" into "A - B"; without an underscore the shelf mark stays as it is.
             if (clsFile.BRISATECStructure == true)
             {
                 Regex r = new Regex(@"(.+)_(.+)");
                 string matchStrSignatur = @"(.+)_(.+)";
                 
                 var v = r.Match(strSignatur);
-                strSignatur = v.Groups[1] + " - " + v.Groups[2];
+                if (v.Success)
+                {
+                    strSignatur = v.Groups[1] + " - " + v.Groups[2];
+                }
             }
             // In batch mode only the part after the first underscore is kept, and only when it is
             // an integer: "X_007" gives "7"; a non-integer part gives "".
