@@ -130,6 +130,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Merge_SourceOfNoKnownType_WritesNothingOfEarlierSource()
+        {
+            string to = Write(SaftTarget);
+            using (var form = new MainForm())
+            {
+                Open(form, Write(SaftSource), true);
+                Open(form, Write(SaftTarget), false);
+                Merge(form);
+                Open(form, Write("<ead/>"), true);
+                Open(form, to, false);
+
+                Assert.Empty(Merge(form));
+            }
+            Assert.Equal(SaftTarget, File.ReadAllText(to));
+        }
+
+        [Fact]
         public void Merge_MissingFile_WarnsAndWritesNothing()
         {
             string from = Write(SaftSource), to = Write(SaftTarget);

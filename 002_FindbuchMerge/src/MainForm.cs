@@ -19,7 +19,7 @@ namespace Findbuch_Merge
 
         /// <summary>
         /// Lookup by shelf mark and by identifier, filled by ReadFromEAD or ReadFromSaft and
-        /// cleared at the start of each read; the first record wins on duplicate keys.
+        /// cleared at the start of each merge; the first record wins on duplicate keys.
         /// </summary>
         private Dictionary<string, Values> dictSig = new Dictionary<string, Values>();
         private Dictionary<string, Values> dictGUID = new Dictionary<string, Values>();
@@ -222,6 +222,9 @@ namespace Findbuch_Merge
             // Both files must exist; the source is read into the dictionaries before the target is
             // written, since the write methods only look them up.
             if ((blFromExists) & (blToExists)) {
+                // A source of no known type must leave no records of an earlier source behind.
+                dictGUID.Clear();
+                dictSig.Clear();
                 switch (fmFrom) {
                     case FMType.EAD:
                         ReadFromEAD();
