@@ -107,7 +107,7 @@ namespace METS
             string prefix = doc.DocumentElement.Prefix;
             if (prefix != string.Empty)
             {
-                result = Regex.Replace(Regex.Replace(result, "xmlns:" + prefix + "=\".*?\"", ""), "(</?)" + prefix + ":", "$1");
+                result = Regex.Replace(Regex.Replace(result, "xmlns:" + Regex.Escape(prefix) + "=\".*?\"", ""), "(</?)" + Regex.Escape(prefix) + ":", "$1");
             }
 
             XmlDocument resultDoc = new XmlDocument();
