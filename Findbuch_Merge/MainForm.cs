@@ -61,7 +61,7 @@ namespace Findbuch_Merge
 
             // A cancelled dialog leaves FileName empty, so the type falls back to Error and the
             // merge does nothing for that side.
-            this.tbFrom.Text = o.FileName.ToString();
+            this.tbFrom.Text = o.FileName;
             fmFrom = tbFrom.Text != string.Empty ? ReadFileType(tbFrom.Text) : FMType.Error;
             List<string> Signatures = new List<string>();
             if (tbFrom.Text != string.Empty) {
@@ -74,7 +74,7 @@ namespace Findbuch_Merge
                     // compares against this literal text.
                     cbUnitType.Items.Add("Signatur");
                     foreach (string st in Signatures) {
-                        cbUnitType.Items.Add(st.ToString());
+                        cbUnitType.Items.Add(st);
                     }
                     // Selecting an item here keeps SelectedItem non-null for the comparisons in
                     // ReadFromEAD and WriteToEAD.
@@ -98,7 +98,7 @@ namespace Findbuch_Merge
             o.Multiselect = false;
             o.ShowDialog();
 
-            this.tbTo.Text = o.FileName.ToString();
+            this.tbTo.Text = o.FileName;
             if (tbTo.Text != string.Empty)
             {
                 // On cancel fmTo keeps the type of the previously chosen target.
@@ -156,7 +156,7 @@ namespace Findbuch_Merge
                 // Only a namespace declared with the prefix "ead" is found here; a default EAD
                 // namespace falls to the root's default namespace.
                 if (ns.ContainsKey("ead")) {
-                    defaultns = (XNamespace)ns["ead"];        // Für die Weiterverarbeitung wird das NameSpace "ead" vergeben, um es abfragbar zu machen. 
+                    defaultns = ns["ead"];        // Für die Weiterverarbeitung wird das NameSpace "ead" vergeben, um es abfragbar zu machen. 
 
                 }
 
@@ -340,7 +340,7 @@ namespace Findbuch_Merge
                     XAttribute strType = st.Attribute("type");
                     // Untyped unitids count only when "Signatur" is selected; typed ones only when
                     // their type equals the selection exactly, case included.
-                    if (strType == null && cbUnitType.SelectedItem.ToString().ToString() == "Signatur" || (strType != null && strType.Value == cbUnitType.SelectedItem.ToString())) {
+                    if (strType == null && cbUnitType.SelectedItem.ToString() == "Signatur" || (strType != null && strType.Value == cbUnitType.SelectedItem.ToString())) {
                         if (!dictSig.ContainsKey(st.Value)) {
                             dictSig.Add(st.Value, vElements);
                         }
@@ -521,7 +521,7 @@ namespace Findbuch_Merge
                         // A typed target unitid matches only if its type equals the selected type
                         // ignoring case (none is selected for a SAFT source); an untyped one
                         // matches by text alone.
-                        if (dictSig.ContainsKey(nodeSignatur) && attrSigType.Value.ToString().ToUpper() == Convert.ToString(cbUnitType.SelectedItem).ToUpper()) {
+                        if (dictSig.ContainsKey(nodeSignatur) && attrSigType.Value.ToUpper() == Convert.ToString(cbUnitType.SelectedItem).ToUpper()) {
                             vSearch = dictSig[nodeSignatur];
                         }
                     }
