@@ -118,7 +118,6 @@ namespace Findbuch_Merge
             XmlDocument xmlread = new XmlDocument();
             XDocument xml;
             List<string> lsSigType = new List<string>();
-            METS.Konverter clsKonv = new Konverter();
 
             try {
                 xmlread.Load(strPathXML);
@@ -317,8 +316,7 @@ namespace Findbuch_Merge
 
             foreach (Values v in result) {
 
-                Values vElements = new Values();
-                vElements = v;
+                Values vElements = v;
                 // Signature is never set in the EAD query, so the identifier stays empty and only
                 // dictSig is filled here.
                 if (vElements.Signature != null && vElements.Signature != string.Empty) {
@@ -356,8 +354,6 @@ namespace Findbuch_Merge
             XElement xElement = ReadFileToElement(tbFrom.Text);
 
             // Select Archivalieneebenen (ACHTUNG!! Hier können weitere Ebenen kommen, je nachdem was in den Dokumenten ausgelesen wird
-            List<string> Signatures = new List<string>();
-
             // Only these four record levels are read; other levels in the source contribute
             // nothing.
             var result = from el in xElement.DescendantsAndSelf()
@@ -375,8 +371,7 @@ namespace Findbuch_Merge
 
             foreach (Values v in result)
             {
-                Values vElements = new Values();
-                vElements = v;
+                Values vElements = v;
 
                 // Records without Signatur are stored under the empty string; the write side never
                 // looks that key up.
@@ -465,7 +460,6 @@ namespace Findbuch_Merge
                     if (vSearch.METSNode.Value != string.Empty) {
                         XmlNode nTmp = doc.ImportNode(this.xElementToXmlNode(vSearch.METSNode), true);
                         sigparent.AppendChild(nTmp);
-                        nTmp = null;
                         blChange = true;
                     }
                 }
@@ -542,7 +536,6 @@ namespace Findbuch_Merge
 
                         XmlNode nTmp = doc.ImportNode(this.xElementToXmlNode(vSearch.METSNode), true);
                         nodeBestand.AppendChild(nTmp);
-                        nTmp = null;
                         blChange = true;
                     }
                 }

@@ -52,7 +52,7 @@ namespace METS
         /// </summary>
         public XDocument ConvertFromFaustToArchiveNRW(XDocument xDocFromFaust, XmlDocument xmlFileExt)
         {
-            XDocument xDocReturn = new XDocument();
+            XDocument xDocReturn;
             xDocCorrected = new XDocument();
             if (this.CheckIfEADCorrect(xDocFromFaust, xmlFileExt))
             {
@@ -304,7 +304,6 @@ namespace METS
             if (clsFile.BRISATECStructure == true)
             {
                 Regex r = new Regex(@"(.+)_(.+)");
-                string matchStrSignatur = @"(.+)_(.+)";
                 
                 var v = r.Match(strSignatur);
                 if (v.Success)
@@ -318,8 +317,7 @@ namespace METS
             {
                 string firstPart = "";
                 int secondPart = 0;
-                string[] strSplitSignatur = new string[5];
-                strSplitSignatur = strSignatur.Split('_');
+                string[] strSplitSignatur = strSignatur.Split('_');
                 firstPart = strSplitSignatur[1];
                 if (this.IsInt(firstPart) == true)
                 {
@@ -359,8 +357,7 @@ namespace METS
             {
                 sReturnValue = "";
 
-                string sTemp = "";
-                sTemp = sString;
+                string sTemp = sString;
               
                 // Always true because sReturnValue was just set to empty.
                 if (sTemp == sReturnValue || sReturnValue == string.Empty)
@@ -393,7 +390,7 @@ namespace METS
 
         public XDocument AddElementToDocument(string strName, string strValue, XDocument xDocToModify, List<Entry> lsAttribute, XElement xElemParent)
         {
-            XDocument xDocReturn = new XDocument();
+            XDocument xDocReturn;
             // The element is created in no namespace, so in a namespaced document it will not
             // share the parent's namespace.
             XElement xElemNewElement = new XElement(strName, strValue);
