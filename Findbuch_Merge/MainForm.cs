@@ -335,10 +335,10 @@ namespace Findbuch_Merge
 
                 foreach (XElement st in vElements.LsSignatures) {
 
-                    XAttribute strType = st.Attribute("type");
+                    XAttribute attrType = st.Attribute("type");
                     // Untyped unitids count only when "Signatur" is selected; typed ones only when
                     // their type equals the selection exactly, case included.
-                    if (strType == null && cbUnitType.SelectedItem.ToString() == "Signatur" || (strType != null && strType.Value == cbUnitType.SelectedItem.ToString())) {
+                    if (attrType == null && cbUnitType.SelectedItem.ToString() == "Signatur" || (attrType != null && attrType.Value == cbUnitType.SelectedItem.ToString())) {
                         if (!dictSig.ContainsKey(st.Value)) {
                             dictSig.Add(st.Value, vElements);
                         }

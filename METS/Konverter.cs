@@ -315,14 +315,14 @@ namespace METS
             // an integer: "X_007" gives "7"; a non-integer part gives "".
             if (strSignatur.Contains('_') == true && clsFile.Batch == true && clsFile.BatchSelector == true)
             {
-                string firstPart = "";
-                int secondPart = 0;
+                string strSecondPart = "";
+                int iSecondPart = 0;
                 string[] strSplitSignatur = strSignatur.Split('_');
-                firstPart = strSplitSignatur[1];
-                if (this.IsInt(firstPart) == true)
+                strSecondPart = strSplitSignatur[1];
+                if (this.IsInt(strSecondPart) == true)
                 {
-                    secondPart = Convert.ToInt32(firstPart);
-                    strReturnValue = secondPart.ToString();                    
+                    iSecondPart = Convert.ToInt32(strSecondPart);
+                    strReturnValue = iSecondPart.ToString();                    
                 }
             }
             else
