@@ -221,7 +221,8 @@ namespace Findbuch_Merge
             // Both files must exist; the source is read into the dictionaries before the target is
             // written, since the write methods only look them up.
             if ((blFromExists) & (blToExists)) {
-                // A source of no known type must leave no records of an earlier source behind.
+                // Each merge starts with empty lookups, so a source of no known type leaves no records
+                // of an earlier source behind.
                 dictGUID.Clear();
                 dictSig.Clear();
                 switch (fmFrom) {
@@ -311,9 +312,6 @@ namespace Findbuch_Merge
                              GUID = ""
                          };
 
-            dictGUID.Clear();
-            dictSig.Clear();
-
             foreach (Values v in result) {
 
                 Values vElements = v;
@@ -365,9 +363,6 @@ namespace Findbuch_Merge
                              METSNode = (el.Element("altübform")) != null ? el.Element("altübform") : new XElement("altübform", ""),
                              GUID = el.Attribute("ID") != null ? el.Attribute("ID").Value : ""
                          };
-
-            dictGUID.Clear();
-            dictSig.Clear();
 
             foreach (Values v in result)
             {
